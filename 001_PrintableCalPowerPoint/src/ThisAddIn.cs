@@ -140,6 +140,10 @@ namespace PrintableCalPowerPoint
             }
         }
 
+        internal ProgramSettings ProgramSettings => _programSettings;
+
+        internal UI.Wpf.ViewModel.PurchaseViewModel Purchase => _purchase;
+
         #endregion Public Properties 
 
         #region Private Methods (33) 
@@ -1014,6 +1018,39 @@ namespace PrintableCalPowerPoint
         }
 
         /// <summary>
+        /// The licensing view model is made before anything saves the settings, since a missing
+        /// settings file marks the first start.
+        /// </summary>
+        private void ThisAddIn_Startup(object sender, System.EventArgs e)
+        {
+            _context = SynchronizationContext.Current ?? new WindowsFormsSynchronizationContext();
+            _programSettings = ProgramSettings.Load();
+            _license = new UI.Wpf.ViewModel.LicensingViewModel(_programSettings);
+            _calendarData = Calendars.Load();
+            _categories = new UI.Wpf.ViewModel.CategoriesViewModel(_programSettings);
+            _purchase = new UI.Wpf.ViewModel.PurchaseViewModel();
+            Application.WindowActivate += Application_WindowActivate;
+            Application.WindowDeactivate += Application_WindowDeactivate;
+            Application.PresentationBeforeClose += Application_PresentationBeforeClose;
+            UI.Wpf.ViewModel.BaseSelectableTemplateViewModel.ExampleCarouselOptionChanged += BaseSelectableTemplateViewModel_ExampleCarouselOptionChanged;
+            UI.Wpf.ViewModel.ActivateLicenseViewModel.ShowProxyOptionsCommanded += ActivateLicense_ShowProxyOptionsCommanded;
+            _updateChecker = new UpdateChecker(_programSettings, typeof(ThisAddIn).Assembly.GetName().Version);
+            _updateChecker.UpdateCheckCompleted += updateChecker_UpdateCheckCompleted;
+            _updateChecker.CheckForUpdatesAsync();
+            _settingsTimer.Interval = 1000;
+            _settingsTimer.Tick += settingsTimer_Tick;
+            _settingsTimer.Start();
+            RefreshQuickCalendarMenu();
+        }
+
+        private void ThisAddIn_Shutdown(object sender, System.EventArgs e)
+        {
+            _settingsTimer.Stop();
+            this.SaveSettings();
+            Properties.Settings.Default.Save();
+        }
+
+        /// <summary>
         /// In Image mode, the used range is copied as a picture, pasted into a temporary chart,
         /// exported as a PNG, and inserted at (0, 0). Both the chart and the file are then deleted.
         /// The other modes paste the copied cells in the chosen clipboard format.
@@ -1244,6 +1281,7 @@ namespace PrintableCalPowerPoint
                     Globals.Ribbons.PrintableCalRibbon.toggleButtonShow.Checked = false;
                     Globals.Ribbons.PrintableCalRibbon.toggleButtonDatePicker.Checked = false;
                     Globals.Ribbons.PrintableCalRibbon.toggleButtonLegend.Checked = false;
+                    Globals.Ribbons.PrintableCalRibbon.toggleButtonMiniCalendar.Checked = false;
                 }
             }
             catch (Exception ex)

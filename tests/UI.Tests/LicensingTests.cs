@@ -88,10 +88,7 @@ public class LicensingTests
             Task.Run(async () =>
             {
                 var context = await listener.GetContextAsync();
-                var bytes = Encoding.UTF8.GetBytes(answer);
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-                listener.Close();
+                context.Response.Close(Encoding.UTF8.GetBytes(answer), true);
             });
         }
         return address;

@@ -9,10 +9,16 @@ using Todoist.Net;
 
 namespace Pribedex.PrintableCal.Addins.CalendarSources.TodoistSource
 {
-    public class CalendarNodeViewModel(string id, string name)
+    public class CalendarNodeViewModel
     {
-        public string Id { get; } = id;
-        public string Name { get; } = name;
+        public CalendarNodeViewModel(string id, string name)
+        {
+            Id = id;
+            Name = name;
+        }
+
+        public string Id { get; }
+        public string Name { get; }
         public IAppearance Appearance { get; } = DrawUtils.GetRandomAppearance();
         public bool IsChecked { get; set; }
     }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using Pribedex.PrintableCal.Common;
 using Pribedex.PrintableCal.Data.Utilities;
 using ProtoBuf;
@@ -18,11 +17,7 @@ namespace Pribedex.PrintableCal.Data
 
         public void Save()
         {
-            Directory.CreateDirectory(FileUtils.RoamingDataPath);
-            using (var fs = File.Create(FileUtils.CalendarsDataFile))
-            {
-                Serializer.Serialize(fs, this);
-            }
+            DataUtils.SaveData(this, FileUtils.CalendarsDataFile);
         }
 
         /// <summary>
@@ -30,21 +25,7 @@ namespace Pribedex.PrintableCal.Data
         /// </summary>
         public static Calendars Load()
         {
-            try
-            {
-                if (File.Exists(FileUtils.CalendarsDataFile))
-                {
-                    using (var fs = File.OpenRead(FileUtils.CalendarsDataFile))
-                    {
-                        return Serializer.Deserialize<Calendars>(fs);
-                    }
-                }
-            }
-            catch
-            {
-                // unreadable: no calendars
-            }
-            return new Calendars();
+            return DataUtils.LoadData<Calendars>(FileUtils.CalendarsDataFile);
         }
     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Pribedex.PrintableCal.Common;
 using Pribedex.PrintableCal.Data.Utilities;
 using ProtoBuf;
@@ -57,11 +56,7 @@ namespace Pribedex.PrintableCal.Data
         /// </summary>
         public void Save()
         {
-            Directory.CreateDirectory(FileUtils.RoamingDataPath);
-            using (var fs = File.Create(FileUtils.SettingsDataFile))
-            {
-                Serializer.Serialize(fs, this);
-            }
+            DataUtils.SaveData(this, FileUtils.SettingsDataFile);
         }
 
         /// <summary>
@@ -69,21 +64,7 @@ namespace Pribedex.PrintableCal.Data
         /// </summary>
         public static ProgramSettings Load()
         {
-            try
-            {
-                if (File.Exists(FileUtils.SettingsDataFile))
-                {
-                    using (var fs = File.OpenRead(FileUtils.SettingsDataFile))
-                    {
-                        return Serializer.Deserialize<ProgramSettings>(fs);
-                    }
-                }
-            }
-            catch
-            {
-                // unreadable: start again from the defaults
-            }
-            return new ProgramSettings();
+            return DataUtils.LoadData<ProgramSettings>(FileUtils.SettingsDataFile);
         }
     }
 

@@ -28,12 +28,21 @@ namespace Todoist.Net
         public TodoistService<Project> Projects { get; }
     }
 
-    public class TodoistService<T>(HttpClient http, string path)
+    public class TodoistService<T>
     {
+        private readonly HttpClient _http;
+        private readonly string _path;
+
+        public TodoistService(HttpClient http, string path)
+        {
+            _http = http;
+            _path = path;
+        }
+
         // Not resumed on the caller's context, so a UI thread may block on it.
         public async Task<IEnumerable<T>> GetAsync()
         {
-            using (var response = await http.GetAsync(path).ConfigureAwait(false))
+            using (var response = await _http.GetAsync(_path).ConfigureAwait(false))
             {
                 if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
                 {
@@ -51,9 +60,14 @@ namespace Todoist.Net.Models
     /// <summary>
     /// A Todoist id: equal when the numbers are, a bare number in JSON.
     /// </summary>
-    public struct ComplexId(long id)
+    public struct ComplexId
     {
-        public long PersistentId { get; } = id;
+        public ComplexId(long id)
+        {
+            PersistentId = id;
+        }
+
+        public long PersistentId { get; }
 
         public static implicit operator ComplexId(long id) => new ComplexId(id);
 

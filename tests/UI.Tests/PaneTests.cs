@@ -3,32 +3,32 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.Drawing;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
+using Pribedex.PrintableCal.Addins.CalendarSources.TodoistSource;
 using Pribedex.PrintableCal.Common;
 using Pribedex.PrintableCal.Data;
 using Pribedex.PrintableCal.Data.Utilities;
 using Pribedex.PrintableCal.Interfaces;
 using Pribedex.PrintableCal.Templates;
 using Pribedex.PrintableCal.UI;
+using UI.Wpf.ViewModel;
 using Xunit;
 
 public class PaneTests
 {
     [Fact]
-    public void LegendsShowSelectedCalendarsAndGivenCategories()
+    public void LegendsShowSelectedCalendarsAndCheckedCategories()
     {
-        var collection = new CalendarCollection(new ProgramSettings());
+        var settings = new ProgramSettings();
+        var collection = new CalendarCollection(settings);
         foreach (var colour in new[] { Color.Red, Color.Blue, Color.Lime })
         {
-            var source = (ICalendarSource)new Source().GetTransparentProxy();
-            source.CalendarName = colour.Name;
-            source.IsSelected = colour != Color.Lime;
-            source.ItemAppearance = DataUtils.ConvertToAppearance(new AppearanceData { BackColorARGB = colour.ToArgb() });
-            collection.Add(source);
+            var data = new AppearanceData { BackColorARGB = colour.ToArgb() };
+            collection.Add(new TodoistSource { CalendarName = colour.Name, IsSelected = colour != Color.Lime, ItemAppearance = DataUtils.ConvertToAppearance(data) });
+            settings.Categories.Add(new CategoryData { Name = colour.Name, Appearance = data, Checked = colour != Color.Lime });
         }
-        var categories = collection.Where(s => s.IsSelected).Select(s => (ICategory)new Category(s.CalendarName, s.ItemAppearance.Data)).ToList();
+        // as ThisAddIn.InsertLegendControl_InsertLegendCommanded makes them
+        var categories = new CategoriesViewModel(settings).Checked.Select(x => (ICategory)new Category(x.Name, x.Appearance.Data)).ToList();
         var graphics = Graphics.FromImage(new Bitmap(1, 1));
         using (var byCalendar = new CalendarLegend(collection, graphics, 1, Color.Black, Color.White, Color.Gray))
         using (var byCategory = new CategoryLegend(categories, graphics, 2, Color.Black, Color.White, Color.Gray))
@@ -37,6 +37,7 @@ public class PaneTests
             Assert.Subset(Colours(byCalendar), wanted);
             Assert.Subset(Colours(byCategory), wanted);
             Assert.DoesNotContain(Color.Lime.ToArgb(), Colours(byCalendar));
+            Assert.DoesNotContain(Color.Lime.ToArgb(), Colours(byCategory));
             Assert.True(byCalendar.Image.Height > byCategory.Image.Height);
         }
     }
@@ -83,23 +84,4 @@ public class PaneTests
     }
 
     private static void Click(Control root, string text) => Find<Button>(root, text).PerformClick();
-
-    // a calendar whose properties keep what they are set to
-    private class Source : RealProxy
-    {
-        private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-
-        public Source() : base(typeof(ICalendarSource)) { }
-
-        public override IMessage Invoke(IMessage message)
-        {
-            var call = (IMethodCallMessage)message;
-            var name = call.MethodName.Substring(4);
-            if (call.ArgCount > 0)
-            {
-                _values[name] = call.Args[0];
-            }
-            return new ReturnMessage(call.ArgCount > 0 ? null : _values[name], null, 0, call.LogicalCallContext, call);
-        }
-    }
 }

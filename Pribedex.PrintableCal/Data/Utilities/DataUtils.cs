@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using Pribedex.PrintableCal.Common;
 using Pribedex.PrintableCal.Interfaces;
+using ProtoBuf;
 
 namespace Pribedex.PrintableCal.Data.Utilities
 {
@@ -32,6 +33,40 @@ namespace Pribedex.PrintableCal.Data.Utilities
                 new BinaryFormatter().Serialize(stream, value);
                 return stream.ToArray();
             }
+        }
+
+        /// <summary>
+        /// Writes data to path with protobuf, replacing the file.
+        /// </summary>
+        public static void SaveData<T>(T data, string path)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (var fs = File.Create(path))
+            {
+                Serializer.Serialize(fs, data);
+            }
+        }
+
+        /// <summary>
+        /// The data saved at path, or a new T when there is no file or it cannot be read.
+        /// </summary>
+        public static T LoadData<T>(string path) where T : new()
+        {
+            try
+            {
+                if (File.Exists(path))
+                {
+                    using (var fs = File.OpenRead(path))
+                    {
+                        return Serializer.Deserialize<T>(fs);
+                    }
+                }
+            }
+            catch
+            {
+                // unreadable: start again from a new one
+            }
+            return new T();
         }
 
         /// <summary>

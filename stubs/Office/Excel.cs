@@ -50,10 +50,9 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public class Workbooks : IEnumerable<Workbook>
+    public class Workbooks
     {
         private readonly Application _application;
-        private readonly List<Workbook> _workbooks = new List<Workbook>();
 
         public Workbooks(Application application)
         {
@@ -66,14 +65,8 @@ namespace Microsoft.Office.Interop.Excel
             {
                 throw new FileNotFoundException("The workbook could not be found.", filename);
             }
-            var workbook = new Workbook(_application, filename);
-            _workbooks.Add(workbook);
-            return workbook;
+            return new Workbook(_application);
         }
-
-        public IEnumerator<Workbook> GetEnumerator() => _workbooks.GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public interface _Workbook
@@ -83,22 +76,16 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Workbook : _Workbook
     {
-        public Workbook(Application application, string fullName)
+        public Workbook(Application application)
         {
             Application = application;
-            FullName = fullName;
-            Worksheets = new Sheets(this);
-            Worksheets.Add();
         }
 
         public Application Application { get; }
-        public string FullName { get; }
-        public Sheets Worksheets { get; }
-        public string Theme { get; private set; }
+        public Sheets Worksheets { get; } = new Sheets();
 
         public void ApplyTheme(string filename)
         {
-            Theme = filename;
         }
 
         public void Close(object saveChanges, object filename, object routeWorkbook)
@@ -111,23 +98,9 @@ namespace Microsoft.Office.Interop.Excel
     /// </summary>
     public class Sheets : IEnumerable
     {
-        private readonly List<Worksheet> _sheets = new List<Worksheet>();
-        private readonly Workbook _workbook;
+        private readonly List<Worksheet> _sheets = new List<Worksheet> { new Worksheet() };
 
-        public Sheets(Workbook workbook)
-        {
-            _workbook = workbook;
-        }
-
-        public int Count => _sheets.Count;
         public Worksheet this[int index] => _sheets[index - 1];
-
-        public Worksheet Add()
-        {
-            var sheet = new Worksheet(_workbook, "Sheet" + (_sheets.Count + 1));
-            _sheets.Add(sheet);
-            return sheet;
-        }
 
         public IEnumerator GetEnumerator() => _sheets.GetEnumerator();
     }
@@ -136,15 +109,10 @@ namespace Microsoft.Office.Interop.Excel
     {
         internal readonly Dictionary<(int Row, int Column), object> Values = new Dictionary<(int Row, int Column), object>();
 
-        public Worksheet(Workbook parent, string name)
+        public Worksheet()
         {
-            Parent = parent;
-            Name = name;
             Cells = new Range(this, 1, 1, 1, 1);
         }
-
-        public Workbook Parent { get; }
-        public string Name { get; set; }
 
         /// <summary>
         /// Index it with [row, column], both 1-based.

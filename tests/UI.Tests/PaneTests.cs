@@ -4,6 +4,7 @@ using System.ComponentModel.Composition.Hosting;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using Infragistics.Win.UltraWinSchedule;
 using Pribedex.PrintableCal.Addins.CalendarSources.TodoistSource;
 using Pribedex.PrintableCal.Common;
 using Pribedex.PrintableCal.Data;
@@ -70,6 +71,29 @@ public class PaneTests
         Assert.Equal("Agenda", generated.Title);
         var saved = settings.TemplateSettings.Single(t => t.Style == "Agenda").ExtendedOptions.Single(o => o.Label == AgendaTemplate.START_DATE);
         Assert.Equal(new DateTime(2026, 5, 1), DataUtils.ByteArrayToObject(saved.Value));
+    }
+
+    [Fact]
+    public void MiniCalendarPaneKeepsItsSettingsAndThePictureFollowsTheFont()
+    {
+        var settings = new ProgramSettings();
+        var pane = new InsertMiniCalendarPaneControl(settings);
+        var commanded = false;
+        pane.InsertMiniCalendarCommanded += (s, e) => commanded = true;
+        Find<NumericUpDown>(pane).Value = 3;
+        Click(pane, "Insert");
+        Assert.True(commanded);
+        Assert.Equal(3, settings.MiniCalendarSettings.NumberOfColumns);
+
+        // sized as ThisAddIn.InsertMiniCalendarControl_InsertMiniCalendarCommanded sizes it
+        Size Picture(float fontSize)
+        {
+            using (var calendar = new UltraMonthViewMulti { CreationFilter = new CreationFilterMiniMonth(fontSize), DrawFilter = new DrawFilterMiniMonth(fontSize) })
+            {
+                return calendar.GetControlSize(settings.MiniCalendarSettings.NumberOfColumns, settings.MiniCalendarSettings.NumberOfRows);
+            }
+        }
+        Assert.True(Picture(20).Width > Picture(10).Width);
     }
 
     private static HashSet<int> Colours(Legend legend)

@@ -101,7 +101,6 @@ namespace Microsoft.Office.Interop.PowerPoint
     {
         private readonly List<Slide> _slides = new List<Slide>();
 
-        public int Count => _slides.Count;
         public Slide this[int index] => _slides[index - 1];
 
         public Slide AddSlide(int index, CustomLayout customLayout)
@@ -139,7 +138,7 @@ namespace Microsoft.Office.Interop.PowerPoint
     {
         public Shape AddPicture(string FileName, MsoTriState LinkToFile, MsoTriState SaveWithDocument, float Left, float Top)
         {
-            var shape = new Shape { Picture = FileName };
+            var shape = new Shape();
             Add(shape);
             return shape;
         }
@@ -154,8 +153,6 @@ namespace Microsoft.Office.Interop.PowerPoint
 
     public class Shape
     {
-        public string Picture { get; set; }
-
         public void Select(MsoTriState Replace)
         {
         }

@@ -230,8 +230,6 @@ namespace Microsoft.Office.Tools.Ribbon
         public string Name { get; set; }
         public string Label { get; set; }
         public string ScreenTip { get; set; }
-        public bool Enabled { get; set; } = true;
-        public object Tag { get; set; }
     }
 
     public class RibbonTab : RibbonControl

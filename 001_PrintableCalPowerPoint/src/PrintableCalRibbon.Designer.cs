@@ -49,6 +49,14 @@ namespace PrintableCalPowerPoint
             this.splitButtonQuickCalendar.Label = "Quick Calendar";
             this.splitButtonQuickCalendar.Name = "splitButtonQuickCalendar";
             this.splitButtonQuickCalendar.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.splitButtonQuickCalendar_Click);
+            // one button for each of the 8 recent templates ThisAddIn keeps: made before the
+            // ribbon loads, since its items cannot change after
+            for (var i = 0; i < 8; i++)
+            {
+                var recentTemplateButton = this.Factory.CreateRibbonButton();
+                recentTemplateButton.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.recentTemplateButton_Click);
+                this.splitButtonQuickCalendar.Items.Add(recentTemplateButton);
+            }
             // 
             // toggleButtonDatePicker
             // 
@@ -76,6 +84,7 @@ namespace PrintableCalPowerPoint
             // 
             // PrintableCalRibbon
             // 
+            this.RibbonType = "Microsoft.PowerPoint.Presentation";
             this.Tabs.Add(this.tabPrintableCal);
         }
 

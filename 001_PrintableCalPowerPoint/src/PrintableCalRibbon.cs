@@ -46,13 +46,11 @@ namespace PrintableCalPowerPoint
         {
             var settings = Globals.ThisAddIn.ProgramSettings;
             splitButtonQuickCalendar.ScreenTip = settings.DefaultTemplateTitle;
-            splitButtonQuickCalendar.Items.Clear();
-            foreach (var title in settings.RecentTemplateTitles)
+            for (var i = 0; i < splitButtonQuickCalendar.Items.Count; i++)
             {
-                var button = Factory.CreateRibbonButton();
-                button.Label = title;
-                button.Click += recentTemplateButton_Click;
-                splitButtonQuickCalendar.Items.Add(button);
+                var button = (RibbonButton)splitButtonQuickCalendar.Items[i];
+                button.Visible = i < settings.RecentTemplateTitles.Count;
+                button.Label = button.Visible ? settings.RecentTemplateTitles[i] : "";
             }
         }
 

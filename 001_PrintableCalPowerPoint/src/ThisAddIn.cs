@@ -476,7 +476,8 @@ namespace PrintableCalPowerPoint
         }
 
         /// <summary>
-        /// Settings are saved only when the dialog closes with OK.
+        /// Settings, with the categories edited there, are saved only when the dialog closes with
+        /// OK; otherwise the categories are put back as they were.
         /// </summary>
         public void ShowOptions(int defaultTabIndex = 0)
         {
@@ -485,7 +486,12 @@ namespace PrintableCalPowerPoint
             bool? dialogResult = this.ShowDialog(ow);
             if (dialogResult == true)
             {
+                _categories.ToCommonCategories();
                 this.SaveSettings();
+            }
+            else
+            {
+                _categories.FromCommonCategories();
             }
         }
 
@@ -1024,6 +1030,8 @@ namespace PrintableCalPowerPoint
         private void ThisAddIn_Startup(object sender, System.EventArgs e)
         {
             _context = SynchronizationContext.Current ?? new WindowsFormsSynchronizationContext();
+            // the saved options of a plug-in loaded from AddIns name its assembly, which only this lookup finds
+            AppDomain.CurrentDomain.AssemblyResolve += (s, args) => AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(assembly => assembly.FullName == args.Name);
             _programSettings = ProgramSettings.Load();
             _license = new UI.Wpf.ViewModel.LicensingViewModel(_programSettings);
             _calendarData = Calendars.Load();

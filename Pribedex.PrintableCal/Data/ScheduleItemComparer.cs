@@ -10,11 +10,11 @@ namespace Pribedex.PrintableCal.Data
     /// </summary>
     public class ScheduleItemComparer : IComparer<IScheduleItem>
     {
-        private static List<ICalendarSource> _calendarOrder = new List<ICalendarSource>();
+        private static IEnumerable<ICalendarSource> _calendarOrder = new List<ICalendarSource>();
 
         public static void Initialize(ICalendarCollection calendars)
         {
-            _calendarOrder = calendars.ToList();
+            _calendarOrder = calendars;
         }
 
         public int Compare(IScheduleItem x, IScheduleItem y)
@@ -26,7 +26,8 @@ namespace Pribedex.PrintableCal.Data
             }
             if (result == 0)
             {
-                result = _calendarOrder.IndexOf(x.Source).CompareTo(_calendarOrder.IndexOf(y.Source));
+                var order = _calendarOrder.ToList();
+                result = order.IndexOf(x.Source).CompareTo(order.IndexOf(y.Source));
             }
             return result != 0 ? result : string.Compare(x.Title, y.Title, System.StringComparison.CurrentCulture);
         }

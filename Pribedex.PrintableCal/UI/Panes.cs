@@ -83,8 +83,10 @@ namespace Pribedex.PrintableCal.UI
             panel.AddColor("Border colour:", settings.BorderColorARGB, argb => settings.BorderColorARGB = argb);
             panel.AddButton("Insert", (s, e) => InsertLegendCommanded?.Invoke(this, EventArgs.Empty)).Visible = showInsertButton;
             fill();
-            // calendars or categories may have been added elsewhere meanwhile
+            // calendars or categories may have been added elsewhere meanwhile, and every generate
+            // rebuilds the category view models
             VisibleChanged += (s, e) => fill();
+            categories.Categories.CollectionChanged += (s, e) => fill();
         }
 
         public event EventHandler InsertLegendCommanded;

@@ -63,8 +63,8 @@ namespace Pribedex.PrintableCal.UI
     }
 
     /// <summary>
-    /// Square cells just large enough for two digits in the mini calendar's font, so the picture
-    /// stays compact.
+    /// Square cells large enough for two digits in the mini calendar's font, with a margin of half
+    /// the font size, so the days stand apart.
     /// </summary>
     public class CreationFilterMiniMonth : IUIElementCreationFilter
     {
@@ -80,7 +80,7 @@ namespace Pribedex.PrintableCal.UI
             using (var font = new Font(FontFamily.GenericSansSerif, _fontSize))
             {
                 var text = graphics.MeasureString("88", font);
-                var side = (int)Math.Max(text.Width, text.Height) + 3;
+                var side = (int)(Math.Max(text.Width, text.Height) + _fontSize / 2);
                 return new Size(side, side);
             }
         }

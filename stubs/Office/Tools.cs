@@ -199,6 +199,7 @@ namespace Microsoft.Office.Tools.Ribbon
         }
 
         public RibbonFactory Factory { get; }
+        public string RibbonType { get; set; }
         public List<RibbonTab> Tabs { get; } = new List<RibbonTab>();
     }
 
@@ -244,6 +245,7 @@ namespace Microsoft.Office.Tools.Ribbon
 
     public class RibbonButton : RibbonControl
     {
+        public bool Visible { get; set; } = true;
         public event RibbonControlEventHandler Click;
     }
 

@@ -47,6 +47,11 @@ public class DataTests
         var calendars = new CalendarCollection(new ProgramSettings());
         calendars.Add(NewExcelSource("Subject,Begins,Ends,Where\nLate,2030-03-20 15:00,2030-03-20 16:00,Room 2\nOutside,2030-04-02 09:00,2030-04-02 10:00,Hall\nEarly,2030-03-05 09:00,2030-03-05 10:00,Room 1\n"));
         ScheduleItemComparer.Initialize(calendars);
+        // added after Initialize, as in Options: at equal times in the collection's order, not by title
+        calendars.Add(NewExcelSource("Subject,Begins,Ends,Where\nKickoff,2030-03-10 09:00,2030-03-10 10:00,Room 3\n"));
+        var home = NewExcelSource("Subject,Begins,Ends,Where\nAlpha call,2030-03-10 09:00,2030-03-10 09:30,Phone\n");
+        home.CalendarName = "Home";
+        calendars.Add(home);
         var file = DataUtils.GetTemplateFiles().Single(template => template.Title == "Agenda");
         var template = _addIns.Templates.Single(item => item.Metadata.Style == file.Type).Value;
         template.TemplateOptions.Find(option => option.Label == AgendaTemplate.START_DATE).Value = new DateTime(2030, 3, 1);
@@ -58,12 +63,12 @@ public class DataTests
         template.Generate(workbook, calendars, new Status());
 
         var sheet = workbook.Worksheets[1];
-        Assert.Equal(3, sheet.UsedRange.RowCount);
+        Assert.Equal(5, sheet.UsedRange.RowCount);
         Assert.Equal(new object[] { "Date", "Time", "Title", "Location", "Calendar" }, Enumerable.Range(1, 5).Select(column => sheet.Cells[1, column].Value2));
         Assert.Equal("Early", sheet.Cells[2, 3].Value2);
         Assert.Equal("Room 1", sheet.Cells[2, 4].Value2);
         Assert.Equal("Work", sheet.Cells[2, 5].Value2);
-        Assert.Equal("Late", sheet.Cells[3, 3].Value2);
+        Assert.Equal(new object[] { "Kickoff", "Alpha call", "Late" }, Enumerable.Range(3, 3).Select(row => sheet.Cells[row, 3].Value2));
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinSchedule;
@@ -20,25 +21,34 @@ public class PaneTests
     [Fact]
     public void LegendsShowSelectedCalendarsAndCheckedCategories()
     {
-        var settings = new ProgramSettings();
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "pcal-" + Guid.NewGuid()));
+        var settings = new ProgramSettings { LegendSettings = { LegendType = LegendType.ByCategory } };
         var collection = new CalendarCollection(settings);
+        var categoriesViewModel = new CategoriesViewModel(settings);
         foreach (var colour in new[] { Color.Red, Color.Blue, Color.Lime })
         {
-            var data = new AppearanceData { BackColorARGB = colour.ToArgb() };
-            collection.Add(new TodoistSource { CalendarName = colour.Name, IsSelected = colour != Color.Lime, ItemAppearance = DataUtils.ConvertToAppearance(data) });
-            settings.Categories.Add(new CategoryData { Name = colour.Name, Appearance = data, Checked = colour != Color.Lime });
+            collection.Add(new TodoistSource { CalendarName = colour.Name, IsSelected = colour != Color.Lime, ItemAppearance = DataUtils.ConvertToAppearance(new AppearanceData { BackColorARGB = colour.ToArgb() }) });
+            categoriesViewModel.NewCategoryName = colour.Name;
+            categoriesViewModel.AddCommand.Execute(null);
         }
-        // as ThisAddIn.InsertLegendControl_InsertLegendCommanded makes them
-        var categories = new CategoriesViewModel(settings).Checked.Select(x => (ICategory)new Category(x.Name, x.Appearance.Data)).ToList();
+        categoriesViewModel.ToCommonCategories();
+        var pane = new InsertLegendPaneControl(new Lazy<ICalendarSource, ICalendarSourceType>[0], collection, new Calendars(), categoriesViewModel, settings, true);
+        // as every generate ends; the pane's tick then writes back into the settings
+        categoriesViewModel.FromCommonCategories();
+        Find<CheckBox>(pane, "Lime").Checked = false;
+        settings.Save();
+        // as ThisAddIn.InsertLegendControl_InsertLegendCommanded makes them, after a restart
+        var checkedCategories = new CategoriesViewModel(ProgramSettings.Load()).Checked.ToList();
+        var categories = checkedCategories.Select(x => (ICategory)new Category(x.Name, x.Appearance.Data)).ToList();
         var graphics = Graphics.FromImage(new Bitmap(1, 1));
         using (var byCalendar = new CalendarLegend(collection, graphics, 1, Color.Black, Color.White, Color.Gray))
         using (var byCategory = new CategoryLegend(categories, graphics, 2, Color.Black, Color.White, Color.Gray))
         {
-            var wanted = new HashSet<int> { Color.Red.ToArgb(), Color.Blue.ToArgb() };
-            Assert.Subset(Colours(byCalendar), wanted);
-            Assert.Subset(Colours(byCategory), wanted);
+            Assert.Equal(new[] { "Red", "Blue" }, checkedCategories.Select(x => x.Name));
+            Assert.Subset(Colours(byCategory), new HashSet<int>(checkedCategories.Select(x => x.Appearance.BackColor.ToArgb())));
+            Assert.DoesNotContain(categoriesViewModel.Categories[2].Appearance.BackColor.ToArgb(), Colours(byCategory));
+            Assert.Subset(Colours(byCalendar), new HashSet<int> { Color.Red.ToArgb(), Color.Blue.ToArgb() });
             Assert.DoesNotContain(Color.Lime.ToArgb(), Colours(byCalendar));
-            Assert.DoesNotContain(Color.Lime.ToArgb(), Colours(byCategory));
             Assert.True(byCalendar.Image.Height > byCategory.Image.Height);
         }
     }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
 using Pribedex.PrintableCal.Common;
 using Pribedex.PrintableCal.Data;
 
@@ -37,7 +38,8 @@ namespace UI.Wpf.ViewModel
     /// <summary>
     /// The user's categories. The common copy is ProgramSettings.Categories: ToCommonCategories
     /// writes the edited list there before a calendar is generated, FromCommonCategories reads it
-    /// back afterwards.
+    /// back afterwards. Add makes a checked category with a random appearance, as a new calendar
+    /// gets one; an empty name adds nothing.
     /// </summary>
     public class CategoriesViewModel : ViewModelBase
     {
@@ -47,9 +49,21 @@ namespace UI.Wpf.ViewModel
         {
             _programSettings = programSettings;
             FromCommonCategories();
+            AddCommand = new RelayCommand(() =>
+            {
+                if (!string.IsNullOrWhiteSpace(NewCategoryName))
+                {
+                    Categories.Add(new CategoryViewModel(new CategoryData { Name = NewCategoryName, Appearance = DrawUtils.GetRandomAppearance().Data, Checked = true }));
+                }
+            });
+            RemoveCommand = new RelayCommand(() => Categories.Remove(SelectedCategory));
         }
 
         public ObservableCollection<CategoryViewModel> Categories { get; } = new ObservableCollection<CategoryViewModel>();
+        public string NewCategoryName { get; set; }
+        public CategoryViewModel SelectedCategory { get; set; }
+        public RelayCommand AddCommand { get; }
+        public RelayCommand RemoveCommand { get; }
 
         public IEnumerable<CategoryViewModel> Checked => Categories.Where(category => category.IsChecked);
 

@@ -670,6 +670,8 @@ namespace PrintableCalPowerPoint
                     }
                 }
 
+                // Called again for an existing pane, so the handler is detached first.
+                taskPane.VisibleChanged -= taskPane_VisibleChanged;
                 taskPane.VisibleChanged += taskPane_VisibleChanged;
                 taskPane.Width = width;
             }
@@ -844,7 +846,7 @@ namespace PrintableCalPowerPoint
 
                             // GetTempFileName creates an empty .tmp file. Appending ".xlsx" gives
                             // a separate path with the extension Excel needs, and the template
-                            // workbook is written there. The empty .tmp file itself stays on disk.
+                            // workbook is written there. Both files are deleted at the end.
                             var tempFile = System.IO.Path.GetTempFileName() + ".xlsx";
                             selectedTemplate.CreateWorkbook(tempFile);
                             Microsoft.Office.Interop.Excel.Workbook wb = null;
@@ -854,123 +856,131 @@ namespace PrintableCalPowerPoint
                                 DisplayAlerts = false,
                                 AlertBeforeOverwriting = false
                             };
-                            var workbooks = excelApplication.Workbooks;
-                            wb = workbooks.Open(tempFile, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value);
-                            var wbApplication = wb.Application;
-
                             try
                             {
-                                // Screen updating, automatic calculation and events are turned off
-                                // before generation so the template fills the sheets without
-                                // recalculating after each write. The finally block below turns
-                                // them back on even if Generate throws.
+                                var workbooks = excelApplication.Workbooks;
+                                wb = workbooks.Open(tempFile, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value);
+                                var wbApplication = wb.Application;
+
+                                try
+                                {
+                                    // Screen updating, automatic calculation and events are turned off
+                                    // before generation so the template fills the sheets without
+                                    // recalculating after each write. The finally block below turns
+                                    // them back on even if Generate throws.
+                                    statusWindow.Dispatcher.Invoke(() =>
+                                    {
+                                        try
+                                        {
+                                            wbApplication.ScreenUpdating = false;
+                                            wbApplication.Calculation = Microsoft.Office.Interop.Excel.XlCalculation.xlCalculationManual;
+                                            wbApplication.EnableEvents = false;
+                                        }
+                                        catch { }
+                                    });
+                                    // Generation runs on a pool thread so the status window stays
+                                    // responsive. The await resumes on the UI thread, and the pasting
+                                    // below is dispatched back to it.
+                                    await Task.Run(() =>
+                                    {
+                                        foreach (var item in AddIns.Templates)
+                                        {
+                                            if (selectedTemplate.Type == item.Metadata.Style)
+                                            {
+                                                status.StartOperation($"Generating {item.Metadata.Style}...", 100);
+                                                wb.Application.DisplayAlerts = false;
+                                                item.Value.Generate(wb, _calendarCollection, status);
+                                                status.EndOperation();
+                                                break;
+                                            }
+                                        }
+                                    });
+                                }
+                                finally
+                                {
+                                    statusWindow.Dispatcher.Invoke(() =>
+                                    {
+                                        wbApplication.ScreenUpdating = true;
+                                        wbApplication.Calculation = Microsoft.Office.Interop.Excel.XlCalculation.xlCalculationAutomatic;
+                                        wbApplication.EnableEvents = true;
+                                    });
+                                }
+                                // Slides are created and pasted on the status window's dispatcher,
+                                // which is the UI thread that owns the PowerPoint objects.
                                 statusWindow.Dispatcher.Invoke(() =>
                                 {
-                                    try
+                                    TemplateSettings foundTemplateSetting = null;
+                                    foreach (var item in _programSettings.TemplateSettings)
                                     {
-                                        wbApplication.ScreenUpdating = false;
-                                        wbApplication.Calculation = Microsoft.Office.Interop.Excel.XlCalculation.xlCalculationManual;
-                                        wbApplication.EnableEvents = false;
-                                    }
-                                    catch { }
-                                });
-                                // Generation runs on a pool thread so the status window stays
-                                // responsive. The await resumes on the UI thread, and the pasting
-                                // below is dispatched back to it.
-                                await Task.Run(() =>
-                                {
-                                    foreach (var item in AddIns.Templates)
-                                    {
-                                        if (selectedTemplate.Type == item.Metadata.Style)
+                                        if (item.Style == selectedTemplate.Type)
                                         {
-                                            status.StartOperation($"Generating {item.Metadata.Style}...", 100);
-                                            wb.Application.DisplayAlerts = false;
-                                            item.Value.Generate(wb, _calendarCollection, status);
-                                            status.EndOperation();
+                                            foundTemplateSetting = item;
                                             break;
                                         }
                                     }
+                                    if (foundTemplateSetting == null)
+                                    {
+                                        foundTemplateSetting = new TemplateSettings { Style = selectedTemplate.Type, OutputOptions = new OutputOptions() };
+                                    }
+
+                                    // migrate from prior versions
+                                    if (foundTemplateSetting.OutputOptions == null)
+                                    {
+                                        foundTemplateSetting.OutputOptions = new OutputOptions();
+                                    }
+
+                                    Microsoft.Office.Interop.PowerPoint.Presentation presentation = Application.ActivePresentation;
+                                    Microsoft.Office.Interop.PowerPoint.DocumentWindow window = Application.ActiveWindow;
+                                    var view = window.View;
+
+                                    if (_programSettings.DefaultTheme.Length > 0 && File.Exists(_programSettings.DefaultTheme))
+                                    {
+                                        wb.ApplyTheme(_programSettings.DefaultTheme);
+                                    }
+
+                                    var worksheets = wb.Worksheets;
+                                    var appendCount = 1;
+
+                                    window.ViewType = Microsoft.Office.Interop.PowerPoint.PpViewType.ppViewNormal;
+                                    Microsoft.Office.Interop.PowerPoint.Slide currentSlide = view.Slide;
+                                    int index = currentSlide.SlideIndex;
+                                    var layout = currentSlide.CustomLayout;
+
+                                    var logicalFullPage = true;
+
+                                    foreach (Microsoft.Office.Interop.Excel.Worksheet sheet in worksheets)
+                                    {
+                                        Microsoft.Office.Interop.PowerPoint.Slide pSh = null;
+                                        // The first sheet is pasted onto the current slide only when
+                                        // TargetCurrent is set. Every other sheet gets a new slide
+                                        // with the current slide's layout, inserted after it in order.
+                                        // For example, with the current slide at 4, the slides become
+                                        // 5, 6, 7 and so on.
+                                        if (!logicalFullPage || !_programSettings.TargetCurrent)
+                                        {
+                                            pSh = presentation.Slides.AddSlide(index + appendCount, layout);
+                                            view.GotoSlide(pSh.SlideIndex);
+                                            currentSlide = pSh;
+                                            appendCount++;
+                                        }
+
+                    	                // Paste the Calendar Format - with the error handler
+    	                                try {Paste(sheet,currentSlide,view);} 
+    	                                catch { Thread.Sleep(100); Paste(sheet,currentSlide,view) ; }
+
+                                        // Only the first sheet may reuse the current slide.
+                                        logicalFullPage = false;
+                                    }
+
+                                    Application.Activate();
                                 });
                             }
                             finally
                             {
-                                statusWindow.Dispatcher.Invoke(() =>
-                                {
-                                    wbApplication.ScreenUpdating = true;
-                                    wbApplication.Calculation = Microsoft.Office.Interop.Excel.XlCalculation.xlCalculationAutomatic;
-                                    wbApplication.EnableEvents = true;
-                                });
-                            }
-                            // Slides are created and pasted on the status window's dispatcher,
-                            // which is the UI thread that owns the PowerPoint objects.
-                            statusWindow.Dispatcher.Invoke(() =>
-                            {
-                                TemplateSettings foundTemplateSetting = null;
-                                foreach (var item in _programSettings.TemplateSettings)
-                                {
-                                    if (item.Style == selectedTemplate.Type)
-                                    {
-                                        foundTemplateSetting = item;
-                                        break;
-                                    }
-                                }
-                                if (foundTemplateSetting == null)
-                                {
-                                    foundTemplateSetting = new TemplateSettings { Style = selectedTemplate.Type, OutputOptions = new OutputOptions() };
-                                }
-
-                                // migrate from prior versions
-                                if (foundTemplateSetting.OutputOptions == null)
-                                {
-                                    foundTemplateSetting.OutputOptions = new OutputOptions();
-                                }
-
-                                Microsoft.Office.Interop.PowerPoint.Presentation presentation = Application.ActivePresentation;
-                                Microsoft.Office.Interop.PowerPoint.DocumentWindow window = Application.ActiveWindow;
-                                var view = window.View;
-
-                                if (_programSettings.DefaultTheme.Length > 0 && File.Exists(_programSettings.DefaultTheme))
-                                {
-                                    wb.ApplyTheme(_programSettings.DefaultTheme);
-                                }
-
-                                var worksheets = wb.Worksheets;
-                                var appendCount = 1;
-
-                                window.ViewType = Microsoft.Office.Interop.PowerPoint.PpViewType.ppViewNormal;
-                                Microsoft.Office.Interop.PowerPoint.Slide currentSlide = view.Slide;
-                                int index = currentSlide.SlideIndex;
-                                var layout = currentSlide.CustomLayout;
-
-                                var logicalFullPage = true;
-
-                                foreach (Microsoft.Office.Interop.Excel.Worksheet sheet in worksheets)
-                                {
-                                    Microsoft.Office.Interop.PowerPoint.Slide pSh = null;
-                                    // The first sheet is pasted onto the current slide only when
-                                    // TargetCurrent is set. Every other sheet gets a new slide
-                                    // with the current slide's layout, inserted after it in order.
-                                    // For example, with the current slide at 4, the slides become
-                                    // 5, 6, 7 and so on.
-                                    if (!logicalFullPage || !_programSettings.TargetCurrent)
-                                    {
-                                        pSh = presentation.Slides.AddSlide(index + appendCount, layout);
-                                        view.GotoSlide(pSh.SlideIndex);
-                                        currentSlide = pSh;
-                                        appendCount++;
-                                    }
-
-                	                // Paste the Calendar Format - with the error handler
-	                                try {Paste(sheet,currentSlide,view);} 
-	                                catch { Thread.Sleep(100); Paste(sheet,currentSlide,view) ; }
-
-                                    // Only the first sheet may reuse the current slide.
-                                    logicalFullPage = false;
-                                }
-
-                                (wb as Microsoft.Office.Interop.Excel._Workbook).Close(false, Type.Missing, Type.Missing);
-                                // Excel is asked to quit first. The process is killed only if it
+                                // Also when the open, generation or a paste throws, the workbook is
+                                // closed and Excel is asked to quit. The process is killed only if it
                                 // is still alive afterwards, so no hidden instance is left behind.
+                                (wb as Microsoft.Office.Interop.Excel._Workbook)?.Close(false, Type.Missing, Type.Missing);
                                 excelApplication.Quit();
                                 var process = GetExcelProcess(excelApplication);
                                 if (!process.HasExited)
@@ -979,9 +989,13 @@ namespace PrintableCalPowerPoint
                                 }
 
                                 excelApplication = null;
-
-                                Application.Activate();
-                            });
+                                try
+                                {
+                                    File.Delete(tempFile);
+                                    File.Delete(Path.ChangeExtension(tempFile, null));
+                                }
+                                catch { }
+                            }
                         }
                         else if (_programSettings.RecentTemplateTitles.Contains(_programSettings.DefaultTemplateTitle))
                         {

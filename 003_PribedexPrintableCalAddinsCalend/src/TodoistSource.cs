@@ -73,9 +73,10 @@ namespace Pribedex.PrintableCal.Addins.CalendarSources.TodoistSource
         }
 
         /// <summary>
-        /// Cache fields are static, so every project instance shares one fetch of items and labels
-        /// and one time stamp.
+        /// Cache fields are static, so every project instance of one account (API token) shares one
+        /// fetch of items and labels and one time stamp.
         /// </summary>
+        static string _cachedApiToken;
         static List<Todoist.Net.Models.Item> _cachedItems = new List<Todoist.Net.Models.Item>();
         static DateTime _cachedItemTimeStamp = DateTime.Now;
         static List<Todoist.Net.Models.Label> _cachedLabels = new List<Todoist.Net.Models.Label>();
@@ -99,7 +100,7 @@ namespace Pribedex.PrintableCal.Addins.CalendarSources.TodoistSource
 
                 //we cached the items here because ik doesnt need to reload every time, only when the user changes dates on the wizard
                 //or a set amount of time passes
-                if (_cachedItems.Count == 0 || _startRange != startRange || _endRange != endRange || (DateTime.Now - _cachedItemTimeStamp).TotalSeconds > 15)
+                if (_cachedItems.Count == 0 || _cachedApiToken != ApiToken || _startRange != startRange || _endRange != endRange || (DateTime.Now - _cachedItemTimeStamp).TotalSeconds > 15)
                 {
                     // Blocks on the async call; tasks are ordered by ChildOrder before caching, so
                     // each project keeps that order.
@@ -114,8 +115,9 @@ namespace Pribedex.PrintableCal.Addins.CalendarSources.TodoistSource
                     }
                     catch { }
 
-                    // The range and time stamp are stored only after a successful item fetch, so a
+                    // The token, range and time stamp are stored only after a successful item fetch, so a
                     // failed fetch retries on the next call.
+                    _cachedApiToken = ApiToken;
                     _startRange = startRange;
                     _endRange = endRange;
                     _cachedItemTimeStamp = DateTime.Now;

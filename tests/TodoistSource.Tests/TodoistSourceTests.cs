@@ -59,6 +59,8 @@ public class TodoistSourceTests : IDisposable
     {
         var source = Source("wrong-token");
         string errors = "before\r\n";
+        // Another account's items, just fetched for the same range, are not reused.
+        Assert.True(Source(TOKEN).InitializeItems(new DateTime(2021, 2, 1), new DateTime(2021, 3, 1), ref errors));
 
         Assert.False(source.InitializeItems(new DateTime(2021, 2, 1), new DateTime(2021, 3, 1), ref errors));
 

@@ -115,8 +115,8 @@ namespace Pribedex.PrintableCal.Addins.CalendarSources.TodoistSource
                     }
                     catch { }
 
-                    // The token, range and time stamp are stored only after a successful item fetch, so a
-                    // failed fetch retries on the next call.
+                    // The token, range and time stamp are stored only after a successful item
+                    // fetch, so a failed fetch retries on the next call.
                     _cachedApiToken = ApiToken;
                     _startRange = startRange;
                     _endRange = endRange;

@@ -397,8 +397,8 @@ namespace PrintableCalPowerPoint
                 {
                     _programSettings.NagLastShown = DateTime.Now.Ticks;
                     _programSettings.Save();
-                    var tw = new UI.Wpf.View.Windows.TrialWindow(_license.Trial);
-                    this.ShowDialog(tw);
+                    var trialWindow = new UI.Wpf.View.Windows.TrialWindow(_license.Trial);
+                    this.ShowDialog(trialWindow);
                 }
             }
         }
@@ -416,8 +416,8 @@ namespace PrintableCalPowerPoint
         {
             if (updateInfo.UpdateIsAvailable)
             {
-                var caw = new UI.Wpf.View.Windows.CheckForUpdatesWindow(new UI.Wpf.ViewModel.CheckForUpdatesViewModel(updateInfo));
-                this.ShowDialog(caw);
+                var checkForUpdatesWindow = new UI.Wpf.View.Windows.CheckForUpdatesWindow(new UI.Wpf.ViewModel.CheckForUpdatesViewModel(updateInfo));
+                this.ShowDialog(checkForUpdatesWindow);
             }
         }
 
@@ -482,8 +482,8 @@ namespace PrintableCalPowerPoint
         public void ShowOptions(int defaultTabIndex = 0)
         {
             var viewModel = new UI.Wpf.ViewModel.ProgramOptionsViewModel(_programSettings) { SelectedTabIndex = defaultTabIndex };
-            var ow = new UI.Wpf.View.Windows.OptionsWindow(this.AddIns.CalendarSourceTypes, _calendarCollection, _calendarData, viewModel, _categories);
-            bool? dialogResult = this.ShowDialog(ow);
+            var optionsWindow = new UI.Wpf.View.Windows.OptionsWindow(this.AddIns.CalendarSourceTypes, _calendarCollection, _calendarData, viewModel, _categories);
+            bool? dialogResult = this.ShowDialog(optionsWindow);
             if (dialogResult == true)
             {
                 _categories.ToCommonCategories();
@@ -499,7 +499,7 @@ namespace PrintableCalPowerPoint
         {
             // Reading the property forces the lazy add-in load, which refreshes the quick calendar
             // button.
-            var initAddins = AddIns;
+            _ = AddIns;
         }
 
         private CustomTaskPane InitializeCreateCalendarTaskPane()
@@ -662,11 +662,11 @@ namespace PrintableCalPowerPoint
                     if (width < 0)
                     {
                         // min width 450px
-                        width = Convert.ToInt32(450 * (float)graphics.DpiX / 96);
+                        width = Convert.ToInt32(450 * graphics.DpiX / 96);
                     }
                     else if (Convert.ToInt32(96 * (float)width / graphics.DpiX) < 450)
                     {
-                        width = Convert.ToInt32(450 * (float)graphics.DpiX / 96);
+                        width = Convert.ToInt32(450 * graphics.DpiX / 96);
                     }
                 }
 
@@ -946,21 +946,21 @@ namespace PrintableCalPowerPoint
                                     int index = currentSlide.SlideIndex;
                                     var layout = currentSlide.CustomLayout;
 
-                                    var logicalFullPage = true;
+                                    var isFirstSheet = true;
 
                                     foreach (Microsoft.Office.Interop.Excel.Worksheet sheet in worksheets)
                                     {
-                                        Microsoft.Office.Interop.PowerPoint.Slide pSh = null;
+                                        Microsoft.Office.Interop.PowerPoint.Slide newSlide = null;
                                         // The first sheet is pasted onto the current slide only when
                                         // TargetCurrent is set. Every other sheet gets a new slide
                                         // with the current slide's layout, inserted after it in order.
                                         // For example, with the current slide at 4, the slides become
                                         // 5, 6, 7 and so on.
-                                        if (!logicalFullPage || !_programSettings.TargetCurrent)
+                                        if (!isFirstSheet || !_programSettings.TargetCurrent)
                                         {
-                                            pSh = presentation.Slides.AddSlide(index + appendCount, layout);
-                                            view.GotoSlide(pSh.SlideIndex);
-                                            currentSlide = pSh;
+                                            newSlide = presentation.Slides.AddSlide(index + appendCount, layout);
+                                            view.GotoSlide(newSlide.SlideIndex);
+                                            currentSlide = newSlide;
                                             appendCount++;
                                         }
 
@@ -969,7 +969,7 @@ namespace PrintableCalPowerPoint
     	                                catch { Thread.Sleep(100); Paste(sheet,currentSlide,view) ; }
 
                                         // Only the first sheet may reuse the current slide.
-                                        logicalFullPage = false;
+                                        isFirstSheet = false;
                                     }
 
                                     Application.Activate();
@@ -1100,7 +1100,7 @@ namespace PrintableCalPowerPoint
         	    // delete the chart object
 	            xlChart.Delete();
         	    // import the png image into the new sheet slide
-	            Microsoft.Office.Interop.PowerPoint.Shape oSlideShape = currentSlide.Shapes.AddPicture(strFile, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoTrue, 0, 0);
+	            currentSlide.Shapes.AddPicture(strFile, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoTrue, 0, 0);
         	    // delete the png file
 	            System.IO.File.Delete(strFile);
             }
@@ -1245,7 +1245,7 @@ namespace PrintableCalPowerPoint
                             // http://support.microsoft.com/?scid=kb%3Ben-us%3B820339&x=8&y=18
                             var filename = System.IO.Path.GetTempFileName();
                             image.Save(filename, ImageFormat.Png);
-                            Microsoft.Office.Interop.PowerPoint.Shape shape = currentSlide.Shapes.AddPicture(filename, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoTrue, 0, 0);
+                            currentSlide.Shapes.AddPicture(filename, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoTrue, 0, 0);
                             System.IO.File.Delete(filename);
                         }
                     }
@@ -1258,7 +1258,7 @@ namespace PrintableCalPowerPoint
                             // http://support.microsoft.com/?scid=kb%3Ben-us%3B820339&x=8&y=18
                             var filename = System.IO.Path.GetTempFileName();
                             image.Save(filename, ImageFormat.Png);
-                            Microsoft.Office.Interop.PowerPoint.Shape shape = currentSlide.Shapes.AddPicture(filename, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoTrue, 0, 0);
+                            currentSlide.Shapes.AddPicture(filename, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoTrue, 0, 0);
                             System.IO.File.Delete(filename);
                         }
                     }
@@ -1325,7 +1325,7 @@ namespace PrintableCalPowerPoint
                 int index = currentSlide.SlideIndex;
                 view.GotoSlide(index);
 
-                using (var calculator = new Infragistics.Win.UltraWinSchedule.UltraCalendarInfo())
+                using (var calendarInfo = new Infragistics.Win.UltraWinSchedule.UltraCalendarInfo())
                 {
                     using (var calendar = new Infragistics.Win.UltraWinSchedule.UltraMonthViewMulti())
                     {
@@ -1357,7 +1357,7 @@ namespace PrintableCalPowerPoint
                         }
                         // FirstMonthTicks is a DateTime tick count. The calendar info object
                         // resolves it to the month that is shown first.
-                        calendar.FirstMonth = calculator.GetMonth(new DateTime(_programSettings.MiniCalendarSettings.FirstMonthTicks));
+                        calendar.FirstMonth = calendarInfo.GetMonth(new DateTime(_programSettings.MiniCalendarSettings.FirstMonthTicks));
                         // The control is sized to fit exactly columns x rows months before it is
                         // drawn to the bitmap.
                         var size = calendar.GetControlSize(_programSettings.MiniCalendarSettings.NumberOfColumns, _programSettings.MiniCalendarSettings.NumberOfRows);
@@ -1369,7 +1369,7 @@ namespace PrintableCalPowerPoint
                             calendar.DrawToBitmap(bmp, rect);
                             var filename = System.IO.Path.GetTempFileName();
                             bmp.Save(filename, ImageFormat.Png);
-                            Microsoft.Office.Interop.PowerPoint.Shape shape = currentSlide.Shapes.AddPicture(filename, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoTrue, 0, 0);
+                            currentSlide.Shapes.AddPicture(filename, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoTrue, 0, 0);
                             System.IO.File.Delete(filename);
                         }
                     }

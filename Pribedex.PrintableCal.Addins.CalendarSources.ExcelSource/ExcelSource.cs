@@ -87,17 +87,17 @@ namespace Pribedex.PrintableCal.Addins.CalendarSources.ExcelSource
                     calendarInfo.AllowRecurringAppointments = true;
                     // The file path doubles as the owner key, tying every imported appointment to
                     // one owner.
-                    Owner vmCalendar = calendarInfo.Owners.Add(this.DataLocation);
-                    ExcelImporter.ImportFile(this.DataLocation, calendarInfo, vmCalendar, FieldMapping);
+                    Owner owner = calendarInfo.Owners.Add(this.DataLocation);
+                    ExcelImporter.ImportFile(this.DataLocation, calendarInfo, owner, FieldMapping);
 
                     this.Items.Clear();
-                    this.InitializeEvents(startRange, endRange, ref errors, calendarInfo, vmCalendar);
+                    this.InitializeEvents(startRange, endRange, ref errors, calendarInfo, owner);
                 }
             }
             catch (Exception ex)
             {
                 ret = false;
-                errors = errors + "An error was encountered while processing the calendar '" + this.CalendarName + "':\r\n" + ex.Message.ToString() + "\r\n\r\n";
+                errors = errors + "An error was encountered while processing the calendar '" + this.CalendarName + "':\r\n" + ex.Message + "\r\n\r\n";
             }
             return ret;
         }
@@ -106,30 +106,28 @@ namespace Pribedex.PrintableCal.Addins.CalendarSources.ExcelSource
         /// Fills Items from the owner's appointments in the range, with a manual walk of
         /// recurrences as a fallback.
         /// </summary>
-        private void InitializeEvents(DateTime startRange, DateTime endRange, ref string errors, UltraCalendarInfo calendarInfo, Owner vmCalendar)
+        private void InitializeEvents(DateTime startRange, DateTime endRange, ref string errors, UltraCalendarInfo calendarInfo, Owner owner)
         {
             try
             {
-                using (AppointmentsSubsetCollection events = vmCalendar.GetAppointmentsInRange(startRange, endRange))
+                using (AppointmentsSubsetCollection events = owner.GetAppointmentsInRange(startRange, endRange))
                 {
                     foreach (Appointment appt in events)
                     {
-                        IScheduleItem item = new ExcelScheduleItem(this, appt);
-                        this.Items.Add(item);
+                        this.Items.Add(new ExcelScheduleItem(this, appt));
                     }
                 }
 
                 // A second query over the first two days of year 1 adds any appointments dated at
                 // DateTime's minimum; failures while enumerating them are ignored so the main
                 // result survives.
-                using (var events = vmCalendar.GetAppointmentsInRange(new DateTime(1, 1, 1), new DateTime(1, 1, 2)))
+                using (var events = owner.GetAppointmentsInRange(new DateTime(1, 1, 1), new DateTime(1, 1, 2)))
                 {
                     try
                     {
                         foreach (Appointment appt in events)
                         {
-                            IScheduleItem item = new ExcelScheduleItem(this, appt);
-                            this.Items.Add(item);
+                            this.Items.Add(new ExcelScheduleItem(this, appt));
                         }
                     }
                     catch
@@ -143,7 +141,7 @@ namespace Pribedex.PrintableCal.Addins.CalendarSources.ExcelSource
 
                 foreach (Appointment appt in calendarInfo.Appointments)
                 {
-                    if (appt.Owner != vmCalendar || appt.IsRemoved)
+                    if (appt.Owner != owner || appt.IsRemoved)
                     {
                         continue;
                     }
@@ -164,8 +162,7 @@ namespace Pribedex.PrintableCal.Addins.CalendarSources.ExcelSource
                                 // deleted occurrence stays hidden, but they are not listed.
                                 if (!varItem.IsRemoved)
                                 {
-                                    IScheduleItem item = new ExcelScheduleItem(this, varItem);
-                                    this.Items.Add(item);
+                                    this.Items.Add(new ExcelScheduleItem(this, varItem));
                                 }
                             }
                         }
@@ -180,14 +177,12 @@ namespace Pribedex.PrintableCal.Addins.CalendarSources.ExcelSource
                                 continue;
                             }
 
-                            IScheduleItem scheduleItem = new ExcelScheduleItem(this, item);
-                            this.Items.Add(scheduleItem);
+                            this.Items.Add(new ExcelScheduleItem(this, item));
                         }
                     }
                     else if (!appt.IsVariance)
                     {
-                        IScheduleItem item = new ExcelScheduleItem(this, appt);
-                        this.Items.Add(item);
+                        this.Items.Add(new ExcelScheduleItem(this, appt));
                     }
                 }
             }
@@ -215,8 +210,7 @@ namespace Pribedex.PrintableCal.Addins.CalendarSources.ExcelSource
             DialogResult ret = DialogResult.Cancel;
             var vm = new AddExcelSourceViewModel();
             AddExcelSourceWindow addWindow = new AddExcelSourceWindow(vm);
-            var dlgResult = addWindow.ShowDialog();
-            if (dlgResult == true)
+            if (addWindow.ShowDialog() == true)
             {
                 ret = DialogResult.OK;
                 var fieldMappings = new Dictionary<string, TargetFieldType>();
@@ -233,7 +227,7 @@ namespace Pribedex.PrintableCal.Addins.CalendarSources.ExcelSource
                     }
                 }
                 // The file path serves as both the calendar id and the data location.
-                ExcelSource newSource = new ExcelSource()
+                sources.Add(new ExcelSource()
                 {
                     CalendarId = vm.Filename,
                     CalendarName = vm.CalendarName,
@@ -241,8 +235,7 @@ namespace Pribedex.PrintableCal.Addins.CalendarSources.ExcelSource
                     ItemAppearance = DrawUtils.GetRandomAppearance(),
                     IsSelected = true,
                     FieldMapping = fieldMappings,
-                };
-                sources.Add(newSource);
+                });
             }
             return ret;
         }

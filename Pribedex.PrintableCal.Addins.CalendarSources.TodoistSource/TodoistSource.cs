@@ -58,8 +58,7 @@ namespace Pribedex.PrintableCal.Addins.CalendarSources.TodoistSource
 
         public ICalendarSource Create()
         {
-            TodoistSource source = new TodoistSource();
-            return source;
+            return new TodoistSource();
         }
 
         public void Dispose()
@@ -89,7 +88,7 @@ namespace Pribedex.PrintableCal.Addins.CalendarSources.TodoistSource
         /// </summary>
         public bool InitializeItems(DateTime startRange, DateTime endRange, ref string errors)
         {
-            bool checkValue = true;
+            bool succeeded = true;
             ItemAppearance.Source = CalendarName;
 
             try
@@ -142,12 +141,12 @@ namespace Pribedex.PrintableCal.Addins.CalendarSources.TodoistSource
              }
             catch (Exception ex)
             {
-                checkValue = false;
+                succeeded = false;
                 // Messages accumulate across calendars, each followed by a blank line.
-                errors = errors + "An error was encountered while processing the calendar '" + CalendarName + "':\r\n" + ex.Message.ToString() + "\r\n\r\n";
+                errors = errors + "An error was encountered while processing the calendar '" + CalendarName + "':\r\n" + ex.Message + "\r\n\r\n";
             }
 
-            return checkValue;
+            return succeeded;
         }
         public string CalendarId { get; set; } = "";
         
